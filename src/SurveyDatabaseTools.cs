@@ -17,6 +17,17 @@ namespace AeccSurveyAttributeImport
 {
     public class SurveyDatabaseTools
     {
-
+        // The folder of the survey database that is open, or "" when none is.
+        public static string GetSurveyDatabasePath()
+        {
+            try
+            {
+                return System.IO.Path.Combine(Civ3DApp.SurveyProjects.WorkingFolder, Civ3DApp.SurveyProjects.GetCurrentProject().ProjectName);
+            }
+            catch (Autodesk.Civil.SurveyException)
+            {
+                return "";
+            }
+        }
     }
 }
