@@ -80,7 +80,7 @@ namespace AeccSurveyAttributeImport
                 return null;
 
             
-            SqliteConnectionStringBuilder sqlBuilder = new SqliteConnectionStringBuilder() { DataSource = DatabasePath + "\\Survey.sqlite" };
+            SqliteConnectionStringBuilder sqlBuilder = new SqliteConnectionStringBuilder() { DataSource = Path.Combine(DatabasePath, "Survey.sqlite") };
             try
             {
                 SqliteConnection conn = new SqliteConnection(sqlBuilder.ConnectionString);

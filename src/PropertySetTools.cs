@@ -74,7 +74,7 @@ namespace AeccSurveyAttributeImport
                                     PropertyDefinition propDef = new PropertyDefinition();
                                     propDef.SetToStandard(db);
                                     propDef.SubSetDatabaseDefaults(db);
-                                    propDef.Name = propertySetName;
+                                    propDef.Name = propertyName;
                                     propDef.DataType = Autodesk.Aec.PropertyData.DataType.Text;
                                     propSetDef.Definitions.Add(propDef);
 

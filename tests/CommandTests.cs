@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using AeccSurveyAttributeImport;
+using Autodesk.Civil.ApplicationServices;
+using Microsoft.Data.Sqlite;
 using StandIn;
 using Xunit;
 
@@ -18,7 +20,7 @@ public class CommandTests : IDisposable
     }
 
     // The host on the built plug-in, with a drawing holding points 1 and ABC; returns what it prints for the typed input.
-    private string Run(string input, string survey = null)
+    private string Run(string input, string survey = null, Action before = null)
     {
         TextReader stdin = Console.In;
         TextWriter stdout = Console.Out;
@@ -27,7 +29,9 @@ public class CommandTests : IDisposable
         Console.SetOut(output);
         try
         {
-            new Host(typeof(PropertySetTools).Assembly.Location, Write("points.csv", "1,100,200,10,A\nABC,110,210,11,B\n"), survey).Run();
+            var host = new Host(typeof(PropertySetTools).Assembly.Location, Write("points.csv", "1,100,200,10,A\nABC,110,210,11,B\n"), survey);
+            before?.Invoke();
+            host.Run();
         }
         finally
         {
@@ -43,5 +47,56 @@ public class CommandTests : IDisposable
         string output = Run("NoSuchCommand\n");
         Assert.Contains("Command: Unknown command \"NoSuchCommand\".", output);
         Assert.EndsWith("Point 1 \nPoint 2 ABC\n", output);
+    }
+
+    [Fact]
+    public void ImportSetsAttributesFromEachImportEvent()
+    {
+        string survey = Directory.CreateDirectory(Path.Combine(dir, "MySurvey")).FullName;
+        string[] files =
+        {
+            Write("a.csv", "1,100,200,10,A,Material,Steel,Owner/Name,Bob,5.5,x\nabc,110,210,11,B,Material,Wood\n99,0,0,0,C,Material,Gold\n"),
+            Write("b.csv", "1,100,200,10,A,Depth,deep\n"),
+        };
+        using (var conn = new SqliteConnection("Data Source=" + Path.Combine(survey, "Survey.sqlite")))
+        {
+            conn.Open();
+            SqliteCommand cmd = conn.CreateCommand();
+            cmd.CommandText = "CREATE TABLE ImportEvent (FilePath TEXT, PointFormatName TEXT)";
+            cmd.ExecuteNonQuery();
+            cmd.CommandText = "INSERT INTO ImportEvent VALUES ($file, 'PNEZD')";
+            SqliteParameter file = cmd.Parameters.Add("$file", SqliteType.Text);
+            foreach (string f in files)
+            {
+                file.Value = f;
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        string output = Run("AeccImportExtendedAttributes\n", survey);
+
+        Assert.Contains("Property \"Owner/Name\" renamed to \"Owner_Name\"", output);
+        Assert.Contains("Processed 2 points in", output);
+        Assert.EndsWith("Point 1 \n  Material.Material = Steel\n  Owner_Name.Owner_Name = Bob\n  Depth.Depth = deep\n"
+            + "Point 2 ABC\n  Material.Material = Wood\n", output);
+    }
+
+    [Fact]
+    public void ImportWithNoSurveyDatabaseOpenChangesNothing()
+    {
+        string output = Run("AeccImportExtendedAttributes\n");
+        Assert.DoesNotContain("Processed", output);
+        Assert.EndsWith("Point 1 \nPoint 2 ABC\n", output);
+    }
+
+    [Fact]
+    public void SetPropertyNamesThePropertyApartFromItsSet()
+    {
+        string output = Run("", before: () =>
+        {
+            PropertySetTools.Reset();
+            PropertySetTools.SetProperty(CivilApplication.ActiveDocument.CogoPoints[1], "Survey", "Owner", "Ann");
+        });
+        Assert.EndsWith("Point 2 ABC\n  Survey.Owner = Ann\n", output);
     }
 }
