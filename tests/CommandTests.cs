@@ -99,4 +99,19 @@ public class CommandTests : IDisposable
         });
         Assert.EndsWith("Point 2 ABC\n  Survey.Owner = Ann\n", output);
     }
+
+    [Fact]
+    public void EnhanceFieldbookFillsEmptyDescriptionsWithCodes()
+    {
+        string a = Write("a.fbk", "NE 1 100.0 200.0 \"\"\n!FC,1,FNTREE\nNE 2 110.0 210.0 \"\"\n!FC,2,FNCURB\n!AT,TNChain,TV3\n");
+        string b = Write("b.fbk", "NE 3 120.0 220.0 \"\"\n!FC,3,FNFENCE\nEND\n");
+
+        Run("AeccEnhanceFieldbook\n\n");
+        Assert.Equal("NE 3 120.0 220.0 \"\"", File.ReadAllLines(b)[0]);
+
+        Run("AeccEnhanceFieldbook\n" + a + ";" + b + "\n");
+        Assert.Equal(new[] { "NE 1 100.0 200.0 \"TREE\"", "!FC,1,FNTREE", "NE 2 110.0 210.0 \"CURB_3\"", "!FC,2,FNCURB", "!AT,TNChain,TV3" },
+            File.ReadAllLines(a));
+        Assert.Equal("NE 3 120.0 220.0 \"FENCE\"", File.ReadAllLines(b)[0]);
+    }
 }
