@@ -42,16 +42,16 @@ namespace AeccSurveyAttributeImport
                 return;
 
 
-            CogoPointCollection _allPoints = CivilApplication.ActiveDocument.CogoPoints;
+            CogoPointCollection allPoints = CivilApplication.ActiveDocument.CogoPoints;
             
-            long l = 0;
+            long pointCount = 0;
             System.Windows.Forms.Application.DoEvents();
 
             using (var t = db.TransactionManager.StartTransaction())
             {
                 ed.WriteMessage("Collecting points...\n");
                 System.Windows.Forms.Application.DoEvents();
-                foreach (ObjectId id in _allPoints)
+                foreach (ObjectId id in allPoints)
                 {
                     CogoPoint p = id.GetObject(OpenMode.ForRead) as CogoPoint;
                     if (p != null)
@@ -60,7 +60,7 @@ namespace AeccSurveyAttributeImport
                             PointNames.Add(p.PointName.ToUpper() , id);
                         else
                             PointNames.Add(p.PointNumber.ToString(), id);
-                        l++;
+                        pointCount++;
                     }
                 }
                 t.Commit();
@@ -70,7 +70,7 @@ namespace AeccSurveyAttributeImport
 
             sw.Stop();
             long ms = sw.ElapsedMilliseconds;
-            ed.WriteMessage("\nProcessed {0} points in {1} seconds", l, ms/1000);
+            ed.WriteMessage("\nProcessed {0} points in {1} seconds", pointCount, ms/1000);
         }
 
         private static SqliteConnection CreateConnection()
@@ -108,7 +108,7 @@ namespace AeccSurveyAttributeImport
                 int pos = reader.GetOrdinal("FilePath");
                 int pf = reader.GetOrdinal("PointFormatName");
                 string filePath = reader.GetString(pos);
-                string _pointFormat = reader.GetString(pf);
+                string pointFormat = reader.GetString(pf);
                 ed.WriteMessage("\nProcessing import event: {0}\n", filePath);
                 System.Windows.Forms.Application.DoEvents();
                 UpdateFromCSV(filePath);
