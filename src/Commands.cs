@@ -69,8 +69,7 @@ namespace AeccSurveyAttributeImport
             ReadData(conn);
 
             sw.Stop();
-            long ms = sw.ElapsedMilliseconds;
-            ed.WriteMessage("\nProcessed {0} points in {1} seconds", pointCount, ms/1000);
+            ed.WriteMessage("\nProcessed {0} points in {1} seconds", pointCount, sw.ElapsedMilliseconds / 1000);
         }
 
         private static SqliteConnection CreateConnection()
@@ -101,7 +100,6 @@ namespace AeccSurveyAttributeImport
             while (reader.Read())
             {
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                Database db = doc.Database;
                 Editor ed = doc.Editor;
 
                 // Get data from import event:

@@ -123,7 +123,6 @@ namespace AeccSurveyAttributeImport
         private static void SetPropertyValue(ObjectId oId, ObjectId propSetId, string propertyName, string value)
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
 
             using (Transaction tr = doc.TransactionManager.StartTransaction())
             {
