@@ -126,16 +126,14 @@ namespace AeccSurveyAttributeImport
                     ObjectId oId = PointNames[PointName];
                     if (!oId.IsNull)
                     {
+                        for (int i = 5; i < strings.Length - 1; i += 2)
                         {
-                            for (int i = 5; i < strings.Length - 1; i += 2)
+                            if (!string.IsNullOrWhiteSpace(strings[i]))
                             {
-                                if (!string.IsNullOrWhiteSpace(strings[i]))
-                                {
-                                    if (!double.TryParse(strings[i], out _))
-                                        PropertySetTools.SetProperty(oId, CleanName(strings[i]), CleanName(strings[i + 1]));
-                                }
-
+                                if (!double.TryParse(strings[i], out _))
+                                    PropertySetTools.SetProperty(oId, CleanName(strings[i]), CleanName(strings[i + 1]));
                             }
+
                         }
                     }
                 }

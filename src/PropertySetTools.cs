@@ -53,67 +53,65 @@ namespace AeccSurveyAttributeImport
 
             using (Transaction tr = doc.TransactionManager.StartTransaction())
             {
+                ObjectId propSetNameId = ObjectId.Null;
+                if (PSlist.ContainsKey(propertySetName))
+                    propSetNameId = PSlist[propertySetName];
+                else
                 {
-                    ObjectId propSetNameId = ObjectId.Null;
-                    if (PSlist.ContainsKey(propertySetName))
-                        propSetNameId = PSlist[propertySetName];
-                    else
+                    DictionaryPropertySetDefinitions dictPropSetDef = new DictionaryPropertySetDefinitions(db);
+                    using (Transaction trans = doc.TransactionManager.StartTransaction())
                     {
-                        DictionaryPropertySetDefinitions dictPropSetDef = new DictionaryPropertySetDefinitions(db);
-                        using (Transaction trans = doc.TransactionManager.StartTransaction())
+                        if (propSetNameId == ObjectId.Null)
                         {
-                            if (propSetNameId == ObjectId.Null)
+                            try
                             {
-                                try
+                                PropertySetDefinition propSetDef = new PropertySetDefinition();
+                                propSetDef.SubSetDatabaseDefaults(db);
+                                StringCollection sc = new StringCollection();
+                                sc.Add("AeccDbCogoPoint");
+                                propSetDef.SetAppliesToFilter(sc, false);
+                                PropertyDefinition propDef = new PropertyDefinition();
+                                propDef.SetToStandard(db);
+                                propDef.SubSetDatabaseDefaults(db);
+                                propDef.Name = propertyName;
+                                propDef.DataType = Autodesk.Aec.PropertyData.DataType.Text;
+                                propSetDef.Definitions.Add(propDef);
+
+                                if (!string.IsNullOrWhiteSpace(propertySetName))
                                 {
-                                    PropertySetDefinition propSetDef = new PropertySetDefinition();
-                                    propSetDef.SubSetDatabaseDefaults(db);
-                                    StringCollection sc = new StringCollection();
-                                    sc.Add("AeccDbCogoPoint");
-                                    propSetDef.SetAppliesToFilter(sc, false);
-                                    PropertyDefinition propDef = new PropertyDefinition();
-                                    propDef.SetToStandard(db);
-                                    propDef.SubSetDatabaseDefaults(db);
-                                    propDef.Name = propertyName;
-                                    propDef.DataType = Autodesk.Aec.PropertyData.DataType.Text;
-                                    propSetDef.Definitions.Add(propDef);
-
-                                    if (!string.IsNullOrWhiteSpace(propertySetName))
-                                    {
-                                        dictPropSetDef.AddNewRecord(propertySetName, propSetDef);
-                                        trans.AddNewlyCreatedDBObject(propSetDef, true);
-                                    }
-
-                                    trans.Commit();
-
-                                    propSetNameId = dictPropSetDef.GetAt(propertySetName);
-                                    PSlist.Add(propertySetName, propSetNameId);
+                                    dictPropSetDef.AddNewRecord(propertySetName, propSetDef);
+                                    trans.AddNewlyCreatedDBObject(propSetDef, true);
                                 }
-                                catch
-                                {
-                                }
+
+                                trans.Commit();
+
+                                propSetNameId = dictPropSetDef.GetAt(propertySetName);
+                                PSlist.Add(propertySetName, propSetNameId);
+                            }
+                            catch
+                            {
                             }
                         }
                     }
-                    if (propSetNameId != ObjectId.Null)
+                }
+                if (propSetNameId != ObjectId.Null)
+                {
+                    Autodesk.AutoCAD.DatabaseServices.DBObject obj = tr.GetObject(oId, OpenMode.ForRead, false, true);
+                    try
                     {
-                        Autodesk.AutoCAD.DatabaseServices.DBObject obj = tr.GetObject(oId, OpenMode.ForRead, false, true);
-                        try
-                        {
-                            if (!PropertyDataServices.GetPropertySetDefinitionsUsed(obj).Contains(propSetNameId))
-                            {
-                                obj.UpgradeOpen();
-                                PropertyDataServices.AddPropertySet(obj, propSetNameId);
-                            }
-                            SetPropertyValue(oId, propSetNameId, propertyName, value);
-
-                        }
-                        catch (System.Exception)
+                        if (!PropertyDataServices.GetPropertySetDefinitionsUsed(obj).Contains(propSetNameId))
                         {
                             obj.UpgradeOpen();
                             PropertyDataServices.AddPropertySet(obj, propSetNameId);
-                            SetPropertyValue(oId, propSetNameId, propertyName, value);
                         }
+                        SetPropertyValue(oId, propSetNameId, propertyName, value);
+
+                    }
+                    catch (System.Exception)
+                    {
+                        obj.UpgradeOpen();
+                        PropertyDataServices.AddPropertySet(obj, propSetNameId);
+                        SetPropertyValue(oId, propSetNameId, propertyName, value);
                     }
                 }
                 tr.Commit();
