@@ -57,9 +57,9 @@ namespace AeccSurveyAttributeImport
                     if (p != null)
                     {
                         if (!string.IsNullOrEmpty(p.PointName))
-                            PointNames.Add(p.PointName.ToUpper() , id);
+                            PointNames[p.PointName.ToUpper()] = id;
                         else
-                            PointNames.Add(p.PointNumber.ToString(), id);
+                            PointNames[p.PointNumber.ToString()] = id;
                         pointCount++;
                     }
                 }

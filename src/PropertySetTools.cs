@@ -88,8 +88,9 @@ namespace AeccSurveyAttributeImport
                                 propSetNameId = dictPropSetDef.GetAt(propertySetName);
                                 PSlist.Add(propertySetName, propSetNameId);
                             }
-                            catch
+                            catch (System.Exception ex)
                             {
+                                doc.Editor.WriteMessage("\nProperty set \"{0}\" not created: {1}", propertySetName, ex.Message);
                             }
                         }
                     }
@@ -107,11 +108,16 @@ namespace AeccSurveyAttributeImport
                         SetPropertyValue(oId, propSetNameId, propertyName, value);
 
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
-                        obj.UpgradeOpen();
-                        PropertyDataServices.AddPropertySet(obj, propSetNameId);
-                        SetPropertyValue(oId, propSetNameId, propertyName, value);
+                        if (PropertyDataServices.GetPropertySetDefinitionsUsed(obj).Contains(propSetNameId))
+                            doc.Editor.WriteMessage("\nProperty \"{0}\" not set: {1}", propertyName, ex.Message);
+                        else
+                        {
+                            obj.UpgradeOpen();
+                            PropertyDataServices.AddPropertySet(obj, propSetNameId);
+                            SetPropertyValue(oId, propSetNameId, propertyName, value);
+                        }
                     }
                 }
                 tr.Commit();

@@ -19,8 +19,29 @@ public class CommandTests : IDisposable
         return path;
     }
 
-    // The host on the built plug-in, with a drawing holding points 1 and ABC; returns what it prints for the typed input.
-    private string Run(string input, string survey = null, Action before = null)
+    // A survey database folder whose import events read the given point files.
+    private string Survey(params string[] files)
+    {
+        string survey = Directory.CreateDirectory(Path.Combine(dir, "MySurvey")).FullName;
+        using (var conn = new SqliteConnection("Data Source=" + Path.Combine(survey, "Survey.sqlite")))
+        {
+            conn.Open();
+            SqliteCommand cmd = conn.CreateCommand();
+            cmd.CommandText = "CREATE TABLE ImportEvent (FilePath TEXT, PointFormatName TEXT)";
+            cmd.ExecuteNonQuery();
+            cmd.CommandText = "INSERT INTO ImportEvent VALUES ($file, 'PNEZD')";
+            SqliteParameter file = cmd.Parameters.Add("$file", SqliteType.Text);
+            foreach (string f in files)
+            {
+                file.Value = f;
+                cmd.ExecuteNonQuery();
+            }
+        }
+        return survey;
+    }
+
+    // The host on the built plug-in, with a drawing holding the points given (by default 1 and ABC); returns what it prints for the typed input.
+    private string Run(string input, string survey = null, Action before = null, string points = "1,100,200,10,A\nABC,110,210,11,B\n")
     {
         TextReader stdin = Console.In;
         TextWriter stdout = Console.Out;
@@ -29,7 +50,7 @@ public class CommandTests : IDisposable
         Console.SetOut(output);
         try
         {
-            var host = new Host(typeof(PropertySetTools).Assembly.Location, Write("points.csv", "1,100,200,10,A\nABC,110,210,11,B\n"), survey);
+            var host = new Host(typeof(PropertySetTools).Assembly.Location, Write("points.csv", points), survey);
             before?.Invoke();
             host.Run();
         }
@@ -52,26 +73,9 @@ public class CommandTests : IDisposable
     [Fact]
     public void ImportSetsAttributesFromEachImportEvent()
     {
-        string survey = Directory.CreateDirectory(Path.Combine(dir, "MySurvey")).FullName;
-        string[] files =
-        {
+        string survey = Survey(
             Write("a.csv", "1,100,200,10,A,Material,Steel,Owner/Name,Bob,5.5,x\nabc,110,210,11,B,Material,Wood\n99,0,0,0,C,Material,Gold\n"),
-            Write("b.csv", "1,100,200,10,A,Depth,deep\n"),
-        };
-        using (var conn = new SqliteConnection("Data Source=" + Path.Combine(survey, "Survey.sqlite")))
-        {
-            conn.Open();
-            SqliteCommand cmd = conn.CreateCommand();
-            cmd.CommandText = "CREATE TABLE ImportEvent (FilePath TEXT, PointFormatName TEXT)";
-            cmd.ExecuteNonQuery();
-            cmd.CommandText = "INSERT INTO ImportEvent VALUES ($file, 'PNEZD')";
-            SqliteParameter file = cmd.Parameters.Add("$file", SqliteType.Text);
-            foreach (string f in files)
-            {
-                file.Value = f;
-                cmd.ExecuteNonQuery();
-            }
-        }
+            Write("b.csv", "1,100,200,10,A,Depth,deep\n"));
 
         string output = Run("AeccImportExtendedAttributes\n", survey);
 
@@ -79,6 +83,20 @@ public class CommandTests : IDisposable
         Assert.Contains("Processed 2 points in", output);
         Assert.EndsWith("Point 1 \n  Material.Material = Steel\n  Owner_Name.Owner_Name = Bob\n  Depth.Depth = deep\n"
             + "Point 2 ABC\n  Material.Material = Wood\n", output);
+    }
+
+    [Fact]
+    public void ImportCarriesOnPastPointsNamedAlikeAndSetsLackingTheProperty()
+    {
+        string survey = Survey(Write("a.csv", "1,100,200,10,A,Material,Steel,Owner,Bob\nabc,110,210,11,B,Owner,Ann\n"));
+        string output = Run("AeccImportExtendedAttributes\n", survey, () =>
+        {
+            PropertySetTools.Reset();
+            PropertySetTools.SetProperty(CivilApplication.ActiveDocument.CogoPoints[0], "Material", "Grade", "A");
+        }, "1,100,200,10,A\nABC,110,210,11,B\nabc,120,220,12,C\n");
+
+        Assert.Contains("Processed 3 points in", output);
+        Assert.EndsWith("Point 1 \n  Material.Grade = A\n  Owner.Owner = Bob\nPoint 2 ABC\nPoint 3 abc\n  Owner.Owner = Ann\n", output);
     }
 
     [Fact]
