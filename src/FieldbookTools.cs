@@ -33,13 +33,13 @@ namespace AeccSurveyAttributeImport
             for (long i = 0; i < lines.Count(); i++)
             {
                 string l = lines[i];
-                if (l.StartsWith("!FC"))
+                if (l.StartsWith("!FC") && i > 0)
                 {
                     string[] cLine = l.Split(',');
                     string Code = cLine[2];
                     Code = Code.Replace("FN","");
                     string sLine = lines[i - 1];  // Info about coordinates of the point (AddPoint)
-                    string sLine2 = lines[i + 1];            // Extra info (SetVertexType or SetInfo)
+                    string sLine2 = i + 1 < lines.Count() ? lines[i + 1] : "";  // Extra info (SetVertexType or SetInfo)
                     if (sLine2.StartsWith("!AT,TNChain"))
                     {
                         string section = sLine2.Split(',')[2];

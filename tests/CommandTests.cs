@@ -122,14 +122,14 @@ public class CommandTests : IDisposable
     public void EnhanceFieldbookFillsEmptyDescriptionsWithCodes()
     {
         string a = Write("a.fbk", "NE 1 100.0 200.0 \"\"\n!FC,1,FNTREE\nNE 2 110.0 210.0 \"\"\n!FC,2,FNCURB\n!AT,TNChain,TV3\n");
-        string b = Write("b.fbk", "NE 3 120.0 220.0 \"\"\n!FC,3,FNFENCE\nEND\n");
+        string b = Write("b.fbk", "!FC,0,FNX\nNE 3 120.0 220.0 \"\"\n!FC,3,FNFENCE\n");
 
         Run("AeccEnhanceFieldbook\n\n");
-        Assert.Equal("NE 3 120.0 220.0 \"\"", File.ReadAllLines(b)[0]);
+        Assert.Equal("NE 3 120.0 220.0 \"\"", File.ReadAllLines(b)[1]);
 
         Run("AeccEnhanceFieldbook\n" + a + ";" + b + "\n");
         Assert.Equal(new[] { "NE 1 100.0 200.0 \"TREE\"", "!FC,1,FNTREE", "NE 2 110.0 210.0 \"CURB_3\"", "!FC,2,FNCURB", "!AT,TNChain,TV3" },
             File.ReadAllLines(a));
-        Assert.Equal("NE 3 120.0 220.0 \"FENCE\"", File.ReadAllLines(b)[0]);
+        Assert.Equal(new[] { "!FC,0,FNX", "NE 3 120.0 220.0 \"FENCE\"", "!FC,3,FNFENCE" }, File.ReadAllLines(b));
     }
 }
