@@ -79,39 +79,45 @@ namespace AeccSurveyAttributeImport
                 return null;
 
             
-            SqliteConnectionStringBuilder sqlBuilder = new SqliteConnectionStringBuilder() { DataSource = Path.Combine(DatabasePath, "Survey.sqlite") };
+            SqliteConnectionStringBuilder sqlBuilder = new SqliteConnectionStringBuilder() { DataSource = Path.Combine(DatabasePath, "Survey.sqlite"), Pooling = false };
             try
             {
                 SqliteConnection conn = new SqliteConnection(sqlBuilder.ConnectionString);
                 conn.Open();
                 return conn;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nSurvey database not opened: {0}", ex.Message);
             }
             return null;
         }
 
         private static void ReadData(SqliteConnection conn)
         {
-            SqliteCommand cmd = conn.CreateCommand();
-            cmd.CommandText = "SELECT * FROM ImportEvent";
-            SqliteDataReader reader = cmd.ExecuteReader();
-            while (reader.Read())
+            using (conn)
+            using (SqliteCommand cmd = conn.CreateCommand())
             {
-                Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                Editor ed = doc.Editor;
+                cmd.CommandText = "SELECT * FROM ImportEvent";
+                using (SqliteDataReader reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+                        Editor ed = doc.Editor;
 
-                // Get data from import event:
-                int pos = reader.GetOrdinal("FilePath");
-                int pf = reader.GetOrdinal("PointFormatName");
-                string filePath = reader.GetString(pos);
-                string pointFormat = reader.GetString(pf);
-                ed.WriteMessage("\nProcessing import event: {0}\n", filePath);
-                System.Windows.Forms.Application.DoEvents();
-                UpdateFromCSV(filePath);
+                        // Get data from import event:
+                        int pos = reader.GetOrdinal("FilePath");
+                        int pf = reader.GetOrdinal("PointFormatName");
+                        string filePath = reader.GetString(pos);
+                        string pointFormat = reader.GetString(pf);
+                        ed.WriteMessage("\nProcessing import event: {0}\n", filePath);
+                        System.Windows.Forms.Application.DoEvents();
+                        UpdateFromCSV(filePath);
+                    }
+                }
+                conn.Close();
             }
-            conn.Close();
         }
 
         private static void UpdateFromCSV(string filePath)
